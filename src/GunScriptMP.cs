@@ -265,8 +265,9 @@ public class GunScriptMP : Photon.MonoBehaviour {
                         
                         injureOrDead += 1;
 
-                        // Slot indexed by the Photon owner id. StartOver clears slots 0 to 3.
-                        RoomHandler.teamAlive[photonView.ownerId] = 2;
+                        // Slot indexed by this player's place in the player list, as event 4 marks
+                        // them. StartOver clears slots 0 to 3.
+                        RoomHandler.teamAlive[Array.IndexOf(PhotonNetwork.playerList, PhotonNetwork.player)] = 2;
                         showHelmetImage = false;
                         enableDeathCam = true;
 
@@ -562,7 +563,7 @@ public class GunScriptMP : Photon.MonoBehaviour {
 
 				// MergeWith reads the text before the first comma as the score and the rest as
 				// teammatesKilled, so the comma must stay.
-				byte[] data = ToBytes(userMaxSessionScore + "," + teammatesKilled + "" + cloudTeammatesKilled);
+				byte[] data = ToBytes(userMaxSessionScore + "," + (teammatesKilled + cloudTeammatesKilled));
 
 				SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder();
 				// The builder is empty, so the committed metadata changes nothing.
@@ -686,7 +687,7 @@ public class GunScriptMP : Photon.MonoBehaviour {
 
 		string playerScores = string.Empty;
 
-		for (int k = 1; k < PhotonNetwork.playerList.Length; k++)
+		for (int k = 0; k < PhotonNetwork.playerList.Length; k++)
 		{
 
 			playerScores += PhotonNetwork.playerList[k].NickName + " - " + ScoreExtensions.GetScore(PhotonNetwork.playerList[k]) + "\n";

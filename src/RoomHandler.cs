@@ -56,6 +56,9 @@ public class RoomHandler : MonoBehaviour {
 
     public static bool gotKicked;
 
+    // the player rig, network-instantiated on joining
+    public string playerPrefabName;
+
     // Use this for initialization
     void Start () {
         roomOpeningScreen.SetActive(true);
@@ -72,6 +75,7 @@ public class RoomHandler : MonoBehaviour {
         joinedRoom = true;
         gotKicked = false;
         roomNameTitle.text = PhotonNetwork.room.Name;
+        PhotonNetwork.Instantiate(playerPrefabName, Vector3.zero, Quaternion.identity, 0);
 
         // get all players in room
 
@@ -160,7 +164,7 @@ public class RoomHandler : MonoBehaviour {
             hud1.SetActive(true);
             hud2.SetActive(true);
 
-            for (int i = 0; i < otherPlayersPanel.Length; i++)
+            for (int i = 0; i < playersInRoom.Length; i++)
             {
                 otherPlayersPanel[i].text = playersInRoom[i].NickName;
             }

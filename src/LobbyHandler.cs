@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Lobby: connects to Photon, takes the nickname and the room name, and creates or joins that
+/// room. RoomHandler gets OnJoinedRoom in the "Multiplayer" scene.
+/// </summary>
+public class LobbyHandler : MonoBehaviour {
+
+    // Only the player who created the room deploys bots in GunScriptMP.
+    public static bool hasCreatedTheRoom;
+
+    public InputField nickname;
+    public InputField roomName;
+
+    void Start () {
+        PhotonNetwork.ConnectUsingSettings("1.0");
+        nickname.text = PlayerPrefs.GetString("playerNickname");
+    }
+
+    public void CreateRoom()
+    {
+        SetNickname();
+        hasCreatedTheRoom = PhotonNetwork.CreateRoom(roomName.text);
+        if (hasCreatedTheRoom) SceneManager.LoadScene("Multiplayer");
+    }
+
+    public void JoinRoom()
+    {
+        SetNickname();
+        hasCreatedTheRoom = false;
+        if (PhotonNetwork.JoinRoom(roomName.text)) SceneManager.LoadScene("Multiplayer");
+    }
+
+    void SetNickname()
+    {
+        PhotonNetwork.playerName = nickname.text;
+        PlayerPrefs.SetString("playerNickname", nickname.text);
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-ins for two device plug-ins: the Google VR viewer (GvrViewer) and the phone's vibrator
+// (VibrationControl). Neither device is here; each keeps what it was asked to do.
+using UnityEngine;
+
+public class GvrViewer : MonoBehaviour
+{
+    public static GvrViewer Instance { get; private set; }
+
+    /// <summary>Makes the viewer object once; a later call keeps the one there is.</summary>
+    public static void Create()
+    {
+        if (Instance == null) Instance = new GameObject("GvrViewerMain").AddComponent<GvrViewer>();
+    }
+}
+
+public static class VibrationControl
+{
+    /// <summary>The duration of the last vibration, and how many there were.</summary>
+    public static long lastDuration;
+    public static int count;
+
+    public static void Vibrate(long milliseconds)
+    {
+        lastDuration = milliseconds;
+        count++;
+    }
+}
