@@ -51,6 +51,7 @@ public static class Host
                     Input.touches.Add(new Touch { phase = w[1] == "began" ? TouchPhase.Began : TouchPhase.Moved, position = new Vector2(Number(w[2]), Number(w[3])) });
                 break;
             case "tilt": Input.acceleration = new Vector3(Number(w[1]), Number(w[2]), Number(w[3])); break;
+            case "head": Input.gyro.attitude = Quaternion.Euler(Number(w[1]), Number(w[2]), 0); break;
             case "set": Set(w[1], string.Join(" ", w.Skip(2))); break;
             case "show": Show(); break;
             case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); break;

@@ -65,7 +65,7 @@ public static class Scenes
         gun.nukeBtn = Make<Button>("nukeBtn").gameObject;
         gun.ddBtn = Make<Button>("ddBtn").gameObject;
         gun.maxEnemies = 10; gun.bulletForce = 2000; gun.range = 100; gun.delay = 0.1f; gun.enemySpeed = 100; gun.speedOfEnemy = 100; gun.Timer = 1;
-        Gun(gun);
+        Gun(gun, null);
         gun.killfeedPanel.AddComponent<Animation>();
         gun.nukeBtn.AddComponent<Animation>();
         gun.ddBtn.AddComponent<Animation>();
@@ -151,15 +151,15 @@ public static class Scenes
         gun.enemyPrefabName = "enemy"; gun.blitzPrefabName = "blitz"; gun.bulletPrefabName = "bullet"; gun.smokePrefabName = "smoke"; gun.muzzlePrefabName = "muzzle";
         gun.maxEnemies = 10; gun.bulletForce = 2000; gun.range = 100; gun.delay = 0.1f; gun.enemySpeed = 100; gun.speedOfEnemy = 100; gun.Timer = 1;
         gun.deathCamera = Make<Camera>("playerDeathCamera", gun.transform);
-        Gun(gun);
+        Gun(gun, gun.transform);
         return Engine.MakeAsset(camera.gameObject);
     }
 
-    /// <summary>What both guns share: menus closed, two death sounds, hitmarkers that pick their materials.</summary>
-    static void Gun(Component gun)
+    /// <summary>What both guns share: menus closed (in the world, or in the prefab), two death sounds, hitmarkers that pick their materials.</summary>
+    static void Gun(Component gun, Transform menus)
     {
         foreach (string menu in new[] { "deathMenu", "pauseMenu", "vrDeathMenu" })
-            gun.GetType().GetField(menu).SetValue(gun, Inactive(menu, gun.transform));
+            gun.GetType().GetField(menu).SetValue(gun, Inactive(menu, menus));
         Fill(gun);
         foreach (string side in new[] { "rightHitmarker", "leftHitmarker" })
         {

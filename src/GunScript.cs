@@ -454,11 +454,6 @@ public class GunScript : MonoBehaviour {
         Timer -= Time.deltaTime;
         if (Timer <= 0 && isAlive)
         {
-            if (usersHighScore == 0)
-                usersHighScore = userScore;
-            else if (usersHighScore < userScore)
-                usersHighScore = userScore;
-
             // Also true while activeEnemies is 0, so the first spawn plays the sound.
             if(activeEnemies % 8 == 0)
                 {

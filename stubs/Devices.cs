@@ -6,6 +6,13 @@ public class GvrViewer : MonoBehaviour
 {
     public static GvrViewer Instance { get; private set; }
 
+    /// <summary>Head tracking: while VR is on, the phone's attitude turns every camera, as the viewer does.</summary>
+    void Update()
+    {
+        if (UnityEngine.XR.XRSettings.enabled)
+            foreach (Camera view in FindObjectsOfType<Camera>()) view.transform.rotation = Input.gyro.attitude;
+    }
+
     /// <summary>Makes the viewer object once; a later call keeps the one there is.</summary>
     public static void Create()
     {

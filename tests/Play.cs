@@ -13,7 +13,9 @@ public abstract class Play
 
     protected Play()
     {
+        // The game's statics start as in a new process.
         FireButton.isPressed = false;
+        GunScript.speedBonus = 0;
         Host.Start(data);
     }
 
@@ -27,5 +29,57 @@ public abstract class Play
         return Array.Find(UnityEngine.Object.FindObjectsOfType<T>(), c => c.name == name);
     }
 
+    /// <summary>Plays frames until the condition holds, for at most the given seconds.</summary>
+    protected static void Until(Func<bool> condition, float seconds = 30)
+    {
+        for (float t = 0; t < seconds && !condition(); t += 0.1f) Do("wait 0.1");
+    }
+
+    /// <summary>A save that another device left in the player's cloud slot.</summary>
+    protected static void SaveToCloud(string saved)
+    {
+        var cloud = GooglePlayGames.PlayGamesPlatform.Instance.SavedGame;
+        cloud.OpenWithAutomaticConflictResolution("userBestScore", GooglePlayGames.BasicApi.DataSource.ReadCacheOrNetwork,
+            GooglePlayGames.BasicApi.SavedGame.ConflictResolutionStrategy.UseOriginal,
+            (status, file) => cloud.CommitUpdate(file, new GooglePlayGames.BasicApi.SavedGame.SavedGameMetadataUpdate.Builder().Build(),
+                System.Text.Encoding.UTF8.GetBytes(saved), (written, _) => { }));
+    }
+
     protected static string Label(string name) { return Find<UnityEngine.UI.Text>(name).text; }
+
+    protected static Enemy[] Characters { get { return UnityEngine.Object.FindObjectsOfType<Enemy>(); } }
+
+    /// <summary>The main menu opens the game; the seed fixes who spawns where. The first character is out after 1 s.</summary>
+    protected static GunScript OpenGame(int seed, string button = "OpenGame")
+    {
+        GunScript.gyroActive = false;
+        Do("seed " + seed, "wait 0.1", "call OpenScene." + button, "wait 1.1");
+        return UnityEngine.Object.FindObjectsOfType<GunScript>()[0];
+    }
+
+    /// <summary>The (pitch, yaw) that points the gun's camera, at (0, 1, 0), at a point.</summary>
+    protected static Vector2 Angles(Vector3 target)
+    {
+        Vector3 d = target - new Vector3(0, 1, 0);
+        return new Vector2((float)(-Math.Atan2(d.y, Math.Sqrt(d.x * d.x + d.z * d.z)) * 180 / Math.PI), (float)(Math.Atan2(d.x, d.z) * 180 / Math.PI));
+    }
+
+    /// <summary>Aims by tilt, in gyro mode, a little above the centre when `up` is given.</summary>
+    protected static void Aim(Component target, float up = 0)
+    {
+        if (!GunScript.gyroActive) Do("call GunScript.changeControls");
+        Vector2 a = Angles(target.transform.position + new Vector3(0, up, 0));
+        Host.Do(FormattableString.Invariant($"tilt {a.x} {-a.y} 0"));
+        Do("wait 0.02");
+    }
+
+    /// <summary>Holds the fire button for n shots, re-aiming before each.</summary>
+    protected static void Shoot(Component target, int shots, float up = 0)
+    {
+        for (int i = 0; i < shots && target != null; i++)
+        {
+            Aim(target, up);
+            Do("press FireButton", "wait 0.02", "release FireButton", "wait 0.1");
+        }
+    }
 }

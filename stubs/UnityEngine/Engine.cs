@@ -31,6 +31,7 @@ namespace UnityEngine
         /// <summary>Empties the scene and every stand-in's state, and keeps saved data under dataPath.</summary>
         public static void Reset(string dataPath)
         {
+            foreach (GameObject g in Objects.ToList()) DestroyNow(g);
             Objects.Clear(); routines.Clear(); destroyQueue.Clear(); touching.Clear(); nextFrame.Clear();
             pendingScene = null; Exceptions = 0;
             Time.timeScale = 1; Time.time = 0;
@@ -153,7 +154,9 @@ namespace UnityEngine
 
         internal static void Destroy(Object obj, float t)
         {
-            if (obj != null) destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+            // Outside a frame (a host's call between frames) the end of the frame is now.
+            if (!inFrame && t <= 0) DestroyNow(obj);
+            else if (obj != null) destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
         }
 
         static void DestroyNow(Object obj)

@@ -9,7 +9,8 @@ namespace UnityEngine
 {
     public class Object
     {
-        public virtual string name { get; set; }
+        string objectName = string.Empty;
+        public virtual string name { get { return objectName; } set { objectName = value ?? string.Empty; } }
         internal bool destroyed;
 
         public static bool operator ==(Object a, Object b)

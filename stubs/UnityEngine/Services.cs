@@ -26,6 +26,7 @@ namespace UnityEngine
     public class Gyroscope
     {
         public bool enabled;
+        public Quaternion attitude = Quaternion.identity;
     }
 
     /// <summary>Input state that the host sets: buttons by name, touches, acceleration, gyro.</summary>

@@ -41,7 +41,9 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = string.Empty;
+        string shown = string.Empty;
+        /// <summary>Null shows as empty, as in Unity.</summary>
+        public string text { get { return shown; } set { shown = value ?? string.Empty; } }
     }
 
     public class Image : Graphic
