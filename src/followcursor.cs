@@ -42,7 +42,7 @@ public class followcursor : MonoBehaviour {
         {
             if (!OpenScene.isVrActive)
             {
-                if (GunScript.gyroActive)
+                if (GunScript.gyroActive || GunScriptMP.gyroActive)
                 {
                     transform.eulerAngles = new Vector3(Input.acceleration.x, -Input.acceleration.y, 0);
                 }

@@ -16,6 +16,10 @@ public abstract class Play
         // The game's statics start as in a new process.
         FireButton.isPressed = false;
         GunScript.speedBonus = 0;
+        GunScript.gyroActive = GunScriptMP.gyroActive = false;
+        GunScriptMP.numOfGames = 0;
+        GunScriptMP.hasGameStarted = RoomHandler.isAllTeamDead = false;
+        Array.Clear(RoomHandler.teamAlive);
         Host.Start(data);
     }
 
@@ -67,7 +71,8 @@ public abstract class Play
     /// <summary>Aims by tilt, in gyro mode, a little above the centre when `up` is given.</summary>
     protected static void Aim(Component target, float up = 0)
     {
-        if (!GunScript.gyroActive) Do("call GunScript.changeControls");
+        if (!GunScript.gyroActive && !GunScriptMP.gyroActive)
+            Do(UnityEngine.Object.FindObjectsOfType<GunScript>().Length > 0 ? "call GunScript.changeControls" : "call GunScriptMP.changeControls");
         Vector2 a = Angles(target.transform.position + new Vector3(0, up, 0));
         Host.Do(FormattableString.Invariant($"tilt {a.x} {-a.y} 0"));
         Do("wait 0.02");
