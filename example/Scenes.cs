@@ -83,6 +83,7 @@ public static class Scenes
         }
         DayAndNightHandler sun = Make<DayAndNightHandler>("Sun");
         sun.transform.position = new Vector3(0, 50, 0);
+        Make<ButtonActions>("ButtonActions");
     }
 
     static void Lobby()

@@ -10,12 +10,6 @@ using Xunit;
 
 public class MultiplayerTests : Play
 {
-    /// <summary>From the lobby into a room: the player's own rig is there on the next frame.</summary>
-    static void EnterRoom(string nickname, string room, string how = "CreateRoom")
-    {
-        Do("wait 0.1", "call ButtonActions.GoToScene Lobby", "wait 0.1", "set nickname " + nickname, "set roomName " + room, "call LobbyHandler." + how, "wait 0.1");
-    }
-
     /// <summary>alice creates the room, bob joins, the refresh lists him and alice starts the match.</summary>
     static RoomHandler StartMatch(int seed)
     {

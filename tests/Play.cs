@@ -61,6 +61,12 @@ public abstract class Play
         return UnityEngine.Object.FindObjectsOfType<GunScript>()[0];
     }
 
+    /// <summary>From the lobby into a room: the player's own rig is there on the next frame.</summary>
+    protected static void EnterRoom(string nickname, string room, string how = "CreateRoom")
+    {
+        Do("wait 0.1", "call ButtonActions.GoToScene Lobby", "wait 0.1", "set nickname " + nickname, "set roomName " + room, "call LobbyHandler." + how, "wait 0.1");
+    }
+
     /// <summary>The (pitch, yaw) that points the gun's camera, at (0, 1, 0), at a point.</summary>
     protected static Vector2 Angles(Vector3 target)
     {

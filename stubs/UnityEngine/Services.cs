@@ -138,9 +138,8 @@ namespace UnityEngine
     {
         public float volume = 1f;
         public bool isPlaying { get; private set; }
-        public int timesPlayed;
 
-        public void Play() { isPlaying = true; timesPlayed++; }
+        public void Play() { isPlaying = true; }
         public void PlayDelayed(float delay) { Play(); }
         public void Stop() { isPlaying = false; }
     }
