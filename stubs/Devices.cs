@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class GvrViewer : MonoBehaviour
 {
-    public static GvrViewer Instance { get; private set; }
+    static GvrViewer instance;
 
     /// <summary>Head tracking: while VR is on, the phone's attitude turns every camera, as the viewer does.</summary>
     void Update()
@@ -16,7 +16,7 @@ public class GvrViewer : MonoBehaviour
     /// <summary>Makes the viewer object once; a later call keeps the one there is.</summary>
     public static void Create()
     {
-        if (Instance == null) Instance = new GameObject("GvrViewerMain").AddComponent<GvrViewer>();
+        if (instance == null) instance = new GameObject("GvrViewerMain").AddComponent<GvrViewer>();
     }
 }
 

@@ -61,7 +61,7 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
+    public enum DataSource { ReadCacheOrNetwork }
 }
 
 namespace GooglePlayGames.BasicApi.Multiplayer
@@ -73,7 +73,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 namespace GooglePlayGames.BasicApi.SavedGame
 {
     public enum SavedGameRequestStatus { Success = 1, AuthenticationError = -3 }
-    public enum ConflictResolutionStrategy { UseOriginal, UseLongestPlaytime }
+    public enum ConflictResolutionStrategy { UseOriginal }
 
     public interface ISavedGameMetadata
     {

@@ -35,7 +35,6 @@ namespace UnityEngine
     {
         public Collider collider;
         public float distance;
-        public Vector3 point;
     }
 
     public static class Physics
@@ -59,7 +58,7 @@ namespace UnityEngine
                 if (toCenter.magnitude <= c.radius || off2 > r2) continue;
                 float t = along - (float)Math.Sqrt(r2 - off2);
                 if (t < 0 || t > maxDistance || t >= hitInfo.distance) continue;
-                hitInfo = new RaycastHit { collider = c, distance = t, point = ray.origin + ray.direction * t };
+                hitInfo = new RaycastHit { collider = c, distance = t };
             }
             return hitInfo.collider != null;
         }

@@ -53,5 +53,5 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     /// <summary>Only so that the game's `using UnityEngine.Rendering;` compiles; nothing reads it.</summary>
-    public enum ShadowCastingMode { Off, On }
+    public enum ShadowCastingMode { Off }
 }
