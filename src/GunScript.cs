@@ -392,6 +392,7 @@ public class GunScript : MonoBehaviour {
                     {
                         PlayerPrefs.SetInt("userBestScoreOffline", userScore);
                         PostToLeaderBoard();
+                        SaveToCloud1();
                     }
 
                     // Gives 0 or 1, so deathSounds needs at least two entries.

@@ -1,9 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
-using GooglePlayGames;
-using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -237,14 +233,5 @@ public class MultiplayerTests : Play
         Assert.Equal("100,3", ReadCloud());
         Do("call RoomHandler.HideDeathMenu");
         Assert.False(GunScriptMP.showDeathMenu);
-    }
-
-    static string ReadCloud()
-    {
-        string saved = null;
-        ISavedGameClient cloud = PlayGamesPlatform.Instance.SavedGame;
-        cloud.OpenWithAutomaticConflictResolution("userBestScore", DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseOriginal,
-            (status, file) => cloud.ReadBinaryData(file, (read, bytes) => saved = Encoding.UTF8.GetString(bytes)));
-        return saved;
     }
 }

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Text;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine;
 using Xunit;
 
@@ -42,11 +46,19 @@ public abstract class Play
     /// <summary>A save that another device left in the player's cloud slot.</summary>
     protected static void SaveToCloud(string saved)
     {
-        var cloud = GooglePlayGames.PlayGamesPlatform.Instance.SavedGame;
-        cloud.OpenWithAutomaticConflictResolution("userBestScore", GooglePlayGames.BasicApi.DataSource.ReadCacheOrNetwork,
-            GooglePlayGames.BasicApi.SavedGame.ConflictResolutionStrategy.UseOriginal,
-            (status, file) => cloud.CommitUpdate(file, new GooglePlayGames.BasicApi.SavedGame.SavedGameMetadataUpdate.Builder().Build(),
-                System.Text.Encoding.UTF8.GetBytes(saved), (written, _) => { }));
+        ISavedGameClient cloud = PlayGamesPlatform.Instance.SavedGame;
+        cloud.OpenWithAutomaticConflictResolution("userBestScore", DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseOriginal,
+            (status, file) => cloud.CommitUpdate(file, new SavedGameMetadataUpdate.Builder().Build(), Encoding.UTF8.GetBytes(saved), (written, _) => { }));
+    }
+
+    /// <summary>What the player's cloud slot holds.</summary>
+    protected static string ReadCloud()
+    {
+        string saved = null;
+        ISavedGameClient cloud = PlayGamesPlatform.Instance.SavedGame;
+        cloud.OpenWithAutomaticConflictResolution("userBestScore", DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseOriginal,
+            (status, file) => cloud.ReadBinaryData(file, (read, bytes) => saved = Encoding.UTF8.GetString(bytes)));
+        return saved;
     }
 
     protected static string Label(string name) { return Find<UnityEngine.UI.Text>(name).text; }

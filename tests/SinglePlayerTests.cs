@@ -105,6 +105,7 @@ public class SinglePlayerTests : Play
         Assert.Equal(2, PlayerPrefs.GetInt("bulletsHit"));
         Assert.True(PlayerPrefs.GetFloat("longestMatchTime") > 10);
         Assert.Equal(100, PlayGamesPlatform.Instance.reported["YOUR_LEADERBOARD_ID_BEST_SCORE"]);
+        Assert.Equal("100,0", ReadCloud());
         Assert.Equal(0, PlayGamesPlatform.Instance.reported["YOUR_LEADERBOARD_ID_TEAM_KILLS"]);
         Assert.Equal(1, GoogleMobileAds.Api.InterstitialAd.shown);
     }
