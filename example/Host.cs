@@ -107,11 +107,13 @@ public static class Host
         else if (target.GetComponent<Text>() != null) target.GetComponent<Text>().text = value;
     }
 
-    /// <summary>Every active label as name: text, the characters on the field, and the menus, panels and screens that are open.</summary>
+    /// <summary>Every active label as name: text, the toggles, the characters on the field, and the menus, panels and screens that are open.</summary>
     static void Show()
     {
         foreach (Text label in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled))
             Console.WriteLine(label.name + ": " + label.text.Replace("\n", " | "));
+        foreach (Toggle toggle in UnityEngine.Object.FindObjectsOfType<Toggle>())
+            Console.WriteLine(toggle.name + ": " + (toggle.isOn ? "on" : "off"));
         foreach (Enemy character in UnityEngine.Object.FindObjectsOfType<Enemy>())
             Console.WriteLine("character " + character.name + " (" + character.tag + ") at " + character.transform.position + ", health " + character.health);
         string[] kinds = { "menu", "panel", "screen", "hud" };
