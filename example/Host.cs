@@ -82,8 +82,7 @@ public static class Host
         if (method == null) { Console.WriteLine("no active " + target); return; }
         ParameterInfo[] parameters = method.GetParameters();
         object[] args = parameters.Length == 0 ? null : new[] { Convert.ChangeType(argument, parameters[0].ParameterType, Invariant) };
-        try { method.Invoke(script, args); }
-        catch (TargetInvocationException e) { Engine.Exceptions++; Console.WriteLine(e.InnerException.GetType().Name + ": " + e.InnerException.Message); }
+        Engine.Try(() => method.Invoke(script, args));
     }
 
     static void Pointer(string name, bool down)

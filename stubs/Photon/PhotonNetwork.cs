@@ -42,10 +42,10 @@ public class Room
 
     internal Room(string name) { Name = name; }
 
-    internal void Add(PhotonPlayer p, int id)
+    internal void Add(PhotonPlayer p)
     {
         players.Add(p);
-        if (players.Count == 1) masterId = id;
+        if (players.Count == 1) masterId = p.ID;
     }
 
     internal void Remove(PhotonPlayer p)
@@ -143,7 +143,7 @@ public static class PhotonNetwork
             return false;
         }
         player = new PhotonPlayer(++joined.lastActor, player.NickName);
-        joined.Add(player, player.ID);
+        joined.Add(player);
         room = joined;
         Engine.NextFrame(() => Engine.Broadcast("OnJoinedRoom"));
         return true;

@@ -19,7 +19,7 @@ public static class PhotonServer
     {
         if (!rooms.TryGetValue(roomName, out Room room)) rooms[roomName] = room = new Room(roomName);
         PhotonPlayer remote = new PhotonPlayer(++room.lastActor, nickName);
-        room.Add(remote, remote.ID);
+        room.Add(remote);
         Debug.Log("[server] " + remote + " joined room '" + roomName + "'");
         return remote;
     }

@@ -123,7 +123,8 @@ namespace UnityEngine
             });
         }
 
-        static void Try(Action action)
+        /// <summary>Runs the action; an exception is printed and counted, and the caller goes on, as in Unity.</summary>
+        public static void Try(Action action)
         {
             try { action(); }
             catch (Exception e)
