@@ -106,9 +106,10 @@ public class GunScript : MonoBehaviour {
         rightHitmarkerImage = rightHitmarker.GetComponent<Image>();
         lmgMounted.PlayDelayed(1.5f);
         music.PlayDelayed(4.0f);
-        // GetFloat returns 0 for a missing key, so music starts muted until a volume has been
-        // saved.
+        // GetFloat returns 0 for a missing key, so music and shots start muted until a volume
+        // has been saved.
         music.volume = PlayerPrefs.GetFloat("musicVol");
+        shot.volume = PlayerPrefs.GetFloat("shotsVol");
         if(!OpenScene.isVrActive){
             // VR skips loading, so item counts stay 0 there.
             LoadUserItems();
@@ -382,9 +383,9 @@ public class GunScript : MonoBehaviour {
                     }
                     matchTime = 0;
 
-                    // Same scheme for score: the offline best and the leaderboard are updated only
-                    // when this death's score is the session maximum and beats the best loaded at
-                    // Start.
+                    // Same scheme for score: the offline best, the leaderboard and the cloud save
+                    // are updated only when this death's score is the session maximum and beats the
+                    // best loaded at Start; the cloud save also needs it to beat the cloud's score.
                     if(userMaxSessionScore == 0) userMaxSessionScore = userScore;
                     else if(userScore > userMaxSessionScore) userMaxSessionScore = userScore;
 
@@ -392,7 +393,7 @@ public class GunScript : MonoBehaviour {
                     {
                         PlayerPrefs.SetInt("userBestScoreOffline", userScore);
                         PostToLeaderBoard();
-                        SaveToCloud1();
+                        if (userScore > scoreFromCloud) SaveToCloud1();
                     }
 
                     // Gives 0 or 1, so deathSounds needs at least two entries.

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class LobbyHandler : MonoBehaviour {
 
-    // Only the player who created the room deploys bots in GunScriptMP.
+    // Read by GunScriptMP.DeployEnemy.
     public static bool hasCreatedTheRoom;
 
     public InputField nickname;
@@ -22,7 +22,8 @@ public class LobbyHandler : MonoBehaviour {
     public void CreateRoom()
     {
         SetNickname();
-        hasCreatedTheRoom = PhotonNetwork.CreateRoom(roomName.text);
+        // Four slots on the room screen, four places in RoomHandler.teamAlive.
+        hasCreatedTheRoom = PhotonNetwork.CreateRoom(roomName.text, new RoomOptions() { MaxPlayers = 4 }, null);
         if (hasCreatedTheRoom) SceneManager.LoadScene("Multiplayer");
     }
 

@@ -41,6 +41,7 @@ public class MenuTests : Play
         Do("call ButtonActions.GoToScene Main Menu");
         GunScript gun = OpenGame(3);
         Assert.Equal(0.756f, gun.music.volume, 3);
+        Assert.Equal(0.5f, gun.shot.volume, 3);
         Do("press FireButton", "wait 0.2", "release FireButton");
         Assert.True(gun.shot.isPlaying);
         Assert.Equal(0, VibrationControl.count);

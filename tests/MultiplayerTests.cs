@@ -35,7 +35,7 @@ public class MultiplayerTests : Play
         Assert.True(LobbyHandler.hasCreatedTheRoom);
         Assert.True(PhotonNetwork.player.IsMasterClient);
         Assert.Equal("r1", Label("roomNameTitle"));
-        Assert.True(Mine.photonView.isMine);
+        Assert.True(Assert.Single(UnityEngine.Object.FindObjectsOfType<GunScriptMP>()).photonView.isMine);
         Host.Start(data);
         Do("wait 0.1", "call ButtonActions.GoToScene Lobby", "wait 0.1", "set roomName nowhere", "call LobbyHandler.JoinRoom", "wait 0.1");
         Assert.Equal("alice", Find<InputField>("nickname").text);
@@ -67,6 +67,16 @@ public class MultiplayerTests : Play
         Do("call RoomHandler.ClickSlotButton 2");
         Assert.False(room.optionsMenu.activeSelf);
         Assert.Equal("Slot #3", Label("slotText3"));
+    }
+
+    [Fact]
+    public void ARoomTakesFourPlayers()
+    {
+        EnterRoom("alice", "r1");
+        Do("remote join bob r1", "remote join carol r1", "remote join dave r1", "remote join erin r1", "wait 3.1");
+        Assert.Null(PhotonServer.Player("erin"));
+        Assert.Equal("Players: 4/4", Label("playersCountTitle"));
+        Assert.Equal(0, Engine.Exceptions);
     }
 
     [Fact]

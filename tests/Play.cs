@@ -21,6 +21,7 @@ public abstract class Play
         FireButton.isPressed = false;
         GunScript.speedBonus = 0;
         GunScript.gyroActive = GunScriptMP.gyroActive = false;
+        GunScript.isAlive = GunScriptMP.isAlive = OpenScene.isVrActive = false;
         GunScriptMP.numOfGames = 0;
         GunScriptMP.hasGameStarted = RoomHandler.isAllTeamDead = false;
         Array.Clear(RoomHandler.teamAlive);

@@ -193,6 +193,7 @@ public class SinglePlayerTests : Play
         SaveToCloud("1200,7");
         Do("call GunScript.LoadFromCloud1");
         Until(() => !GunScript.isAlive);
+        Assert.Equal("1200,7", ReadCloud());
         Assert.Equal(7, PlayerPrefs.GetInt("tm8skills"));
         Assert.Equal(0, Engine.Exceptions);
         Do("quit");

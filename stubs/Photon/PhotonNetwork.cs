@@ -39,8 +39,12 @@ public class Room
     public readonly string Name;
     internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal int masterId, lastActor, lastView;
+    /// <summary>0 for no limit, as the server reads it.</summary>
+    internal byte maxPlayers;
 
-    internal Room(string name) { Name = name; }
+    internal Room(string name, byte maxPlayers) { Name = name; this.maxPlayers = maxPlayers; }
+
+    internal bool IsFull { get { return maxPlayers > 0 && players.Count >= maxPlayers; } }
 
     internal void Add(PhotonPlayer p)
     {
@@ -54,6 +58,15 @@ public class Room
         if (p.ID == masterId && players.Count > 0) masterId = players.Min(o => o.ID);
         if (players.Count == 0) PhotonServer.rooms.Remove(Name);
     }
+}
+
+public class RoomOptions
+{
+    public byte MaxPlayers;
+}
+
+public class TypedLobby
+{
 }
 
 public class RaiseEventOptions
@@ -124,14 +137,14 @@ public static class PhotonNetwork
         return true;
     }
 
-    public static bool CreateRoom(string roomName)
+    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
         if (!connected || inRoom || string.IsNullOrEmpty(roomName) || PhotonServer.rooms.ContainsKey(roomName))
         {
             Debug.LogWarning("CreateRoom failed: a room named '" + roomName + "' can't be created");
             return false;
         }
-        PhotonServer.rooms[roomName] = new Room(roomName);
+        PhotonServer.rooms[roomName] = new Room(roomName, roomOptions == null ? (byte)0 : roomOptions.MaxPlayers);
         return JoinRoom(roomName);
     }
 
@@ -140,6 +153,11 @@ public static class PhotonNetwork
         if (!connected || inRoom || roomName == null || !PhotonServer.rooms.TryGetValue(roomName, out Room joined))
         {
             Debug.LogWarning("JoinRoom failed: the server holds no room named '" + roomName + "'");
+            return false;
+        }
+        if (joined.IsFull)
+        {
+            Debug.LogWarning("JoinRoom failed: room '" + roomName + "' is full");
             return false;
         }
         player = new PhotonPlayer(++joined.lastActor, player.NickName);

@@ -14,10 +14,18 @@ public static class PhotonServer
     /// <summary>The last values serialized for each view ID.</summary>
     public static readonly Dictionary<int, object[]> views = new Dictionary<int, object[]>();
 
-    /// <summary>A remote player creates the room (when the server holds none of that name) or joins it.</summary>
+    /// <summary>
+    /// A remote player creates the room (when the server holds none of that name) for four players,
+    /// as the game's lobby does, or joins it; a full room refuses the join (null).
+    /// </summary>
     public static PhotonPlayer Join(string nickName, string roomName)
     {
-        if (!rooms.TryGetValue(roomName, out Room room)) rooms[roomName] = room = new Room(roomName);
+        if (!rooms.TryGetValue(roomName, out Room room)) rooms[roomName] = room = new Room(roomName, 4);
+        if (room.IsFull)
+        {
+            Debug.Log("[server] room '" + roomName + "' is full: " + nickName + " can't join");
+            return null;
+        }
         PhotonPlayer remote = new PhotonPlayer(++room.lastActor, nickName);
         room.Add(remote);
         Debug.Log("[server] " + remote + " joined room '" + roomName + "'");
