@@ -18,10 +18,12 @@ public static class Host
     {
         Start(args.Length > 0 ? args[0] : "data");
         string line;
-        while ((line = Console.ReadLine()) != null)
+        bool more = true;
+        while (more && (line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
-            if (!Do(line)) break;
+            // A mistyped command prints its error, and the next one runs.
+            Engine.Try(() => more = Do(line));
         }
     }
 
@@ -106,7 +108,11 @@ public static class Host
         else if (target.GetComponent<Text>() != null) target.GetComponent<Text>().text = value;
     }
 
-    /// <summary>Every active label as name: text, the toggles, the characters on the field, and the menus, panels and screens that are open.</summary>
+    /// <summary>
+    /// Every active label as name: text, the toggles, the characters on the field, the guns with their
+    /// players, where they are and where they face, the sun, the sounds playing, and the menus,
+    /// panels and screens that are open.
+    /// </summary>
     static void Show()
     {
         foreach (Text label in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled))
@@ -115,6 +121,16 @@ public static class Host
             Console.WriteLine(toggle.name + ": " + (toggle.isOn ? "on" : "off"));
         foreach (Enemy character in UnityEngine.Object.FindObjectsOfType<Enemy>())
             Console.WriteLine("character " + character.name + " (" + character.tag + ") at " + character.transform.position + ", health " + character.health);
+        foreach (MonoBehaviour gun in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is GunScript || b is GunScriptMP))
+        {
+            PhotonView view = gun.GetComponent<PhotonView>();
+            string player = view == null ? string.Empty : " of " + PhotonPlayer.Find(view.ownerId)?.NickName;
+            Console.WriteLine("gun" + player + " at " + gun.transform.position + " facing " + gun.transform.forward);
+        }
+        foreach (DayAndNightHandler sun in UnityEngine.Object.FindObjectsOfType<DayAndNightHandler>())
+            Console.WriteLine("sun at " + sun.transform.position);
+        foreach (AudioSource sound in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying))
+            Console.WriteLine("sound " + sound.name + " playing at volume " + sound.volume.ToString("0.00", Invariant));
         string[] kinds = { "menu", "panel", "screen", "hud" };
         var open = UnityEngine.Object.FindObjectsOfType<GameObject>()
             .Where(g => g.GetComponent<MonoBehaviour>() == null && kinds.Any(k => g.name.ToLowerInvariant().Contains(k))).Select(g => g.name);

@@ -1,5 +1,6 @@
 // Stand-ins for two device plug-ins: the Google VR viewer (GvrViewer) and the phone's vibrator
-// (VibrationControl). Neither device is here; each keeps what it was asked to do.
+// (VibrationControl). Neither device is here; each keeps what it was asked to do, and the vibrator
+// prints what the player would feel.
 using UnityEngine;
 
 public class GvrViewer : MonoBehaviour
@@ -30,5 +31,6 @@ public static class VibrationControl
     {
         lastDuration = milliseconds;
         count++;
+        Debug.Log("[vibrator] vibrates for " + milliseconds + " ms");
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for Google Play Games (GooglePlayGames): sign-in of the account the host set,
-// achievements and leaderboards recorded by id, and saved games kept in memory by file name.
+// achievements and leaderboards recorded by id, and saved games kept in memory by file name. It
+// prints what the player would see: an achievement unlocked, a score posted, the leaderboards
+// screen, signing out.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -45,11 +47,23 @@ namespace GooglePlayGames
 
         internal static void Reset() { Instance = new PlayGamesPlatform(); deviceAccount = string.Empty; }
 
-        public void SignOut() { user.authenticated = false; user.userName = string.Empty; }
+        public void SignOut() { user.authenticated = false; user.userName = string.Empty; Debug.Log("[Play Games] signed out"); }
 
-        public void ReportProgress(string achievementID, double progress, Action<bool> callback) { Report(achievementID, progress, callback); }
-        public void ReportScore(long score, string board, Action<bool> callback) { Report(board, score, callback); }
-        public void ShowLeaderboardUI() { leaderboardShown++; }
+        /// <summary>The player sees an achievement unlock once, when its progress first reaches 100.</summary>
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            reported.TryGetValue(achievementID, out double before);
+            if (user.authenticated && progress >= 100 && before < 100) Debug.Log("[Play Games] achievement unlocked: " + achievementID);
+            Report(achievementID, progress, callback);
+        }
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            if (user.authenticated) Debug.Log("[Play Games] score " + score + " posted to " + board);
+            Report(board, score, callback);
+        }
+
+        public void ShowLeaderboardUI() { leaderboardShown++; Debug.Log("[Play Games] the leaderboards screen opens"); }
 
         void Report(string id, double value, Action<bool> callback)
         {

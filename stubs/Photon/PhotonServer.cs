@@ -53,9 +53,16 @@ public static class PhotonServer
         Engine.NextFrame(() => PhotonNetwork.OnEventCall?.Invoke(eventCode, content, remote.ID));
     }
 
+    /// <summary>A remote player instantiates a prefab; its view sends the pose at once, as the owner's client does on its first update.</summary>
     public static GameObject Instantiate(string nickName, string prefabName, Vector3 position, Quaternion rotation)
     {
-        return PhotonNetwork.InstantiateFor(Player(nickName), prefabName, position, rotation);
+        GameObject copy = PhotonNetwork.InstantiateFor(Player(nickName), prefabName, position, rotation);
+        PhotonView view = copy == null ? null : copy.GetComponentInChildren<PhotonView>();
+        if (view == null || view.observed == null) return copy;
+        PhotonStream stream = new PhotonStream(true, null);
+        Engine.Send((MonoBehaviour)view.observed, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+        SendView(view.viewID, stream.written.ToArray());
+        return copy;
     }
 
     /// <summary>A remote owner sends its view's values, read by the local copy on the next serialization.</summary>
