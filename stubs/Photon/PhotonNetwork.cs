@@ -223,11 +223,17 @@ public static class PhotonNetwork
         if (room == null) return;
         foreach (PhotonView view in Object.FindObjectsOfType<PhotonView>().Where(v => v.observed != null && v.enabled))
         {
-            PhotonServer.views.TryGetValue(view.viewID, out object[] received);
-            if (!view.isMine && received == null) continue;
-            PhotonStream stream = new PhotonStream(view.isMine, received);
-            Engine.Send((UnityEngine.MonoBehaviour)view.observed, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
-            if (view.isMine) PhotonServer.views[view.viewID] = stream.written.ToArray();
+            if (view.isMine) { PhotonServer.views[view.viewID] = Write(view); continue; }
+            if (!PhotonServer.views.TryGetValue(view.viewID, out object[] received)) continue;
+            Engine.Send((UnityEngine.MonoBehaviour)view.observed, "OnPhotonSerializeView", new PhotonStream(false, received), new PhotonMessageInfo());
         }
+    }
+
+    /// <summary>What the view's observed component writes, as its owner's client sends it.</summary>
+    internal static object[] Write(PhotonView view)
+    {
+        PhotonStream stream = new PhotonStream(true, null);
+        Engine.Send((UnityEngine.MonoBehaviour)view.observed, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
+        return stream.written.ToArray();
     }
 }

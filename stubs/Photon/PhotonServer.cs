@@ -58,10 +58,7 @@ public static class PhotonServer
     {
         GameObject copy = PhotonNetwork.InstantiateFor(Player(nickName), prefabName, position, rotation);
         PhotonView view = copy == null ? null : copy.GetComponentInChildren<PhotonView>();
-        if (view == null || view.observed == null) return copy;
-        PhotonStream stream = new PhotonStream(true, null);
-        Engine.Send((MonoBehaviour)view.observed, "OnPhotonSerializeView", stream, new PhotonMessageInfo());
-        SendView(view.viewID, stream.written.ToArray());
+        if (view != null && view.observed != null) SendView(view.viewID, PhotonNetwork.Write(view));
         return copy;
     }
 
