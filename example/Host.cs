@@ -139,7 +139,8 @@ public static class Host
 
     /// <summary>
     /// The other players, through the server: create|join NICK ROOM, leave NICK, event NICK CODE [TEXT],
-    /// spawn NICK PREFAB X Y Z, pose NICK X Y Z YAW, score NICK N, kick NICK (as master), events.
+    /// spawn NICK PREFAB X Y Z, pose NICK X Y Z YAW, score NICK N, kick NICK (as master), events,
+    /// objects (the network objects that the other players still hold).
     /// </summary>
     static void Remote(string[] w)
     {
@@ -159,6 +160,9 @@ public static class Host
             case "kick": Console.WriteLine(PhotonServer.Kick(w[2]) ? "kicked" : "not the master"); break;
             case "events":
                 foreach (PhotonServer.Event e in PhotonServer.sent) Console.WriteLine("event " + e.code + " from #" + e.senderId + ": " + e.content);
+                break;
+            case "objects":
+                foreach (GameObject o in PhotonServer.instantiated) Console.WriteLine("network object " + o.name);
                 break;
         }
     }

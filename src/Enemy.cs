@@ -34,7 +34,7 @@ public class Enemy : MonoBehaviour {
             
             // The index selects both the material and the case below, so the cases must follow the
             // order of the materials array.
-            int index = (int)Random.Range(0f, 25f);
+            int index = Random.Range(0, 25);
             rend.material = materials[index];
 
             // for each character, correspond to a material and tag the enemy or friend

@@ -185,11 +185,11 @@ public class GunScript : MonoBehaviour {
         }
         if(item == "revive"){
             // StartOver sets userScore to 0, so the snapshot values have to be restored after it,
-            // not before.
+            // not before. The money earned before death was added to the stored total at death, so
+            // it is not restored.
             reviveQuantity--;
             StartOver();
             matchTime = timeForRevive;
-            newMoney = moneyForRevive;
             userScore = lastScoreForRevive;
             score.text = "Score: " + userScore;
             RefreshQuantities();
@@ -231,9 +231,10 @@ public class GunScript : MonoBehaviour {
     }
 
     /// <summary>
-    /// Builds a fresh request each time and shows the ad only once it has loaded.
+    /// Destroys the last ad, builds a fresh request and shows the ad only once it has loaded.
     /// </summary>
     public void ShowInterstitial(){
+        interstitial.Destroy();
         string adId = "YOUR_AD_UNIT_ID";
         interstitial = new InterstitialAd(adId);
         AdRequest request = new AdRequest.Builder().Build();
@@ -343,8 +344,9 @@ public class GunScript : MonoBehaviour {
 
             for (int i = 0; i < hits.Length; i++)
             {
-                // Any Enemy or blitz object inside a 1-unit sphere around the gun ends the match.
-                if (hits[i].transform.tag == "Enemy" || hits[i].transform.tag == "blitz")
+                // Any Enemy or blitz object inside a 1-unit sphere around the gun ends the match,
+                // once, however many reach it in the same frame.
+                if (isAlive && (hits[i].transform.tag == "Enemy" || hits[i].transform.tag == "blitz"))
                 {
                     isAlive = false;
                     ddActive = false;
@@ -545,6 +547,8 @@ public class GunScript : MonoBehaviour {
 
         PlayerPrefs.SetInt("bulletsHit", bulletsHitInLife);
         PlayerPrefs.SetInt("bulletsFired", bulletsFiredinLife);
+        PlayerPrefs.SetInt("tm8skills", teammatesKilled);
+        PlayerPrefs.SetFloat("totalPlayerPlayTime", totalPlayTime);
         PlayGamesPlatform.Instance.SignOut();
     }
 
@@ -684,10 +688,10 @@ public class GunScript : MonoBehaviour {
         {
             // The cloud payload is "score,teamKills", for example "1200,7". A string without a
             // comma makes IndexOf return -1 and Substring throw. A non-numeric part makes
-            // int.Parse throw.
+            // int.Parse throw. The team kills keep the larger of the local and the cloud count.
             scoreFromCloud = int.Parse(other.Substring(0, other.IndexOf(",")));
 
-            teammatesKilled = int.Parse(other.Substring(other.IndexOf(",") + 1));
+            teammatesKilled = Math.Max(teammatesKilled, int.Parse(other.Substring(other.IndexOf(",") + 1)));
         }
         else
         {

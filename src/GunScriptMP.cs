@@ -15,8 +15,8 @@ using ExitGames.Client.Photon;
 
 /// <summary>
 /// Per-player weapon. Input, death checks, music and score publishing run only on the owning copy
-/// (photonView.isMine). The spawn timer below runs on every copy, but only the master client
-/// instantiates hostiles.
+/// (photonView.isMine). The spawn timer below runs on every copy, but only the master client's own
+/// copy instantiates hostiles.
 /// </summary>
 public class GunScriptMP : Photon.MonoBehaviour {
 
@@ -258,7 +258,8 @@ public class GunScriptMP : Photon.MonoBehaviour {
                 while (i < hitColliders.Length)
                 {
 					
-					if (hitColliders[i].transform.tag == "Enemy" || (hitColliders[i].transform.tag == "blitz"))
+					// Dies once, however many reach the player in the same frame.
+					if (isAlive && (hitColliders[i].transform.tag == "Enemy" || (hitColliders[i].transform.tag == "blitz")))
                     {
 						
 						isAlive = false;
@@ -401,8 +402,8 @@ public class GunScriptMP : Photon.MonoBehaviour {
 			// Truncation gives 0 to 24, so about one spawn in 25 is a blitz.
 			int randomHostile = (int) (UnityEngine.Random.Range (0f, 25f));
 
-			// Hostiles spawn only on the master client, and only after the first StartOver.
-			if (PhotonNetwork.player.IsMasterClient && numOfGames >= 1) { 
+			// Hostiles spawn only from the master client's own copy, and only after the first StartOver.
+			if (PhotonNetwork.player.IsMasterClient && photonView.isMine && numOfGames >= 1) { 
 				if (randomHostile == 3) {
 
 					var currentEnemy = PhotonNetwork.Instantiate (this.blitzPrefabName, enemySpawn, transform.rotation, 0);
@@ -631,8 +632,8 @@ public class GunScriptMP : Photon.MonoBehaviour {
 
 	void MergeWith(string other)
 	{
-		// For example, "1500,3" sets scoreFromCloud to 1500 and overwrites the local
-		// teammatesKilled with 3. Text without a comma makes Substring throw, and non-digits make
+		// For example, "1500,3" sets scoreFromCloud to 1500 and raises the local teammatesKilled to 3
+		// if it is lower. Text without a comma makes Substring throw, and non-digits make
 		// Int32.Parse throw.
 		if (other != string.Empty)
 		{
@@ -640,7 +641,7 @@ public class GunScriptMP : Photon.MonoBehaviour {
 			this.scoreFromCloud = Int32.Parse(other.Substring(0, other.IndexOf(",")));
 
 
-			this.teammatesKilled = Int32.Parse(other.Substring(other.IndexOf(",") + 1));
+			this.teammatesKilled = Math.Max(this.teammatesKilled, Int32.Parse(other.Substring(other.IndexOf(",") + 1)));
 			
 		}
 		else {
@@ -964,10 +965,16 @@ public class GunScriptMP : Photon.MonoBehaviour {
 
         currentMuzzle.SetActive (true);
 
-        // Lifetimes: smoke 0.65 s, flash 0.1 s, bullet 1 s.
-        Destroy (currentSmoke, 0.65f);
-		Destroy (currentMuzzle, 0.1f);
-		Destroy(currentBullet, 1.0f);
+        // Lifetimes: smoke 0.65 s, flash 0.1 s, bullet 1 s. They are network objects, so they are
+        // removed for every client.
+        StartCoroutine(DestroyForAll(currentSmoke, 0.65f));
+		StartCoroutine(DestroyForAll(currentMuzzle, 0.1f));
+		StartCoroutine(DestroyForAll(currentBullet, 1.0f));
+	}
+
+	IEnumerator DestroyForAll(GameObject networkObject, float lifetime) {
+		yield return new WaitForSeconds(lifetime);
+		PhotonNetwork.Destroy(networkObject);
 	}
 
 }

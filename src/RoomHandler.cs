@@ -66,7 +66,7 @@ public class RoomHandler : MonoBehaviour {
 
     private void Awake()
     {
-        // Routes Photon RaiseEvent traffic to OnEvent: codes 4, 5, 7 and 8.
+        // Routes Photon RaiseEvent traffic to OnEvent: codes 4, 5, 7 and 8, until OnDestroy.
         PhotonNetwork.OnEventCall += this.OnEvent;
     }
 
@@ -90,9 +90,9 @@ public class RoomHandler : MonoBehaviour {
 
             // show the name in nickname of the player
             playerButtonsText[i].text = playersInRoom[i].NickName;
-            // The local player is matched by nickname, so a remote player with the same nickname
-            // is also shown grey.
-            if (playersInRoom[i].NickName == PhotonNetwork.player.NickName)
+            // The local player is matched by ID, so a remote player with the same nickname is
+            // shown white.
+            if (playersInRoom[i].ID == PhotonNetwork.player.ID)
             {
                 // if that player is the local player, make the button grey to show that it is the local player
                 playerSlots[i].image.color = new Color32(156, 156, 156, 255);
@@ -194,7 +194,7 @@ public class RoomHandler : MonoBehaviour {
             // set the current player to the player we are handling
             highlightedPlayer = playerSlots[playerIndex].name;
             highlightedPlayerIndex = playerIndex;
-            if (playersInRoom[playerIndex].NickName == PhotonNetwork.player.NickName)
+            if (playersInRoom[playerIndex].ID == PhotonNetwork.player.ID)
             {
                 optionsMenuTitle.text = playersInRoom[playerIndex].NickName + " (You)";
             }
@@ -231,6 +231,9 @@ public class RoomHandler : MonoBehaviour {
 
     // Update is called once per frame
     void Update() {
+
+        // Nothing to show until OnJoinedRoom has filled the player list.
+        if (playersInRoom == null) return;
 
         // only the master client can use the start button
         if (!PhotonNetwork.player.IsMasterClient)
@@ -363,15 +366,23 @@ public class RoomHandler : MonoBehaviour {
                 playerSlots[i].name = playersInRoom[i].NickName;
 
             }
+            // slots left by players who have gone are empty again
+            for (int i = playersInRoom.Length; i < playerSlots.Length; i++)
+            {
+                playerButtonsText[i].text = "Slot #" + (i + 1);
+                playerSlots[i].name = "Slot " + (i + 1);
+            }
         }
     }
 
     /// <summary>
     /// If the master leaves, hand the role to the first other player so the room keeps someone able
-    /// to start and restart.
+    /// to start and restart. Events stop reaching this handler.
     /// </summary>
     private void OnDestroy()
     {
+        PhotonNetwork.OnEventCall -= this.OnEvent;
+
         // this function makes sure that if the game room is deleted because the master client disconnected
         // then the first player in the other players list becomes the new master client
         if (PhotonNetwork.player.IsMasterClient)

@@ -44,7 +44,8 @@ public class followcursor : MonoBehaviour {
             {
                 if (GunScript.gyroActive || GunScriptMP.gyroActive)
                 {
-                    transform.eulerAngles = new Vector3(Input.acceleration.x, -Input.acceleration.y, 0);
+                    // Acceleration is in g: one g along an axis turns the gun half round.
+                    transform.eulerAngles = new Vector3(Input.acceleration.x, -Input.acceleration.y, 0) * 180.0f;
                 }
                 else
                 {

@@ -6,12 +6,14 @@ using Xunit;
 
 public class MultiplayerTests : Play
 {
-    /// <summary>alice creates the room, bob joins, the refresh lists him and alice starts the match.</summary>
-    static RoomHandler StartMatch(int seed)
+    /// <summary>alice creates the room, bob joins (and does what is given), the refresh lists him and alice starts the match.</summary>
+    static RoomHandler StartMatch(int seed, params string[] bob)
     {
         Do("seed " + seed);
         EnterRoom("alice", "r1");
-        Do("remote join bob r1", "wait 3.1", "call RoomHandler.StartGame", "wait 0.1");
+        Do("remote join bob r1");
+        Do(bob);
+        Do("wait 3.1", "call RoomHandler.StartGame", "wait 0.1");
         return Find<RoomHandler>("RoomHandler");
     }
 
@@ -50,6 +52,8 @@ public class MultiplayerTests : Play
     [Fact]
     public void TheRoomScreenListsThePlayersInTheirSlots()
     {
+        Do("wait 0.1", "call ButtonActions.GoToScene Multiplayer", "wait 0.1");
+        Assert.Equal(0, Engine.Exceptions);
         EnterRoom("alice", "r1");
         RoomHandler room = Find<RoomHandler>("RoomHandler");
         Assert.Equal("Players: 1/4", Label("playersCountTitle"));
@@ -89,6 +93,8 @@ public class MultiplayerTests : Play
         Assert.NotNull(Find<LobbyHandler>("LobbyHandler"));
         EnterRoom("alice", "r1", "JoinRoom");
         Assert.Equal("bob", PhotonNetwork.playerList.Single(p => p.IsMasterClient).NickName);
+        Do("remote event bob 7 bob killed Doc", "wait 0.02");
+        Assert.Single(GunScriptMP.killfeedText.Split('\n'), line => line == "bob killed Doc");
         Do("remote kick bob", "wait 0.1");
         Assert.True(RoomHandler.gotKicked);
         Assert.NotNull(Find<LobbyHandler>("LobbyHandler"));
@@ -97,14 +103,15 @@ public class MultiplayerTests : Play
     [Fact]
     public void TheMasterStartsTheMatchAndSpawnsTheHostiles()
     {
-        RoomHandler room = StartMatch(4);
+        RoomHandler room = StartMatch(4, "remote spawn bob Player 3 0 0");
         Assert.Single(Sent(5));
         Assert.True(room.hud1.activeSelf);
         Assert.False(room.roomOpeningScreen.activeSelf);
         Assert.Equal("bob", Label("otherPlayer2"));
         Assert.True(GunScriptMP.isAlive);
         Until(() => Characters.Length > 0, 5);
-        Assert.Equal("Ash", Characters.Single().name);
+        Do("wait 0.5");
+        Assert.Equal("Blackbeard", Characters.Single().name);
     }
 
     [Fact]
@@ -135,6 +142,8 @@ public class MultiplayerTests : Play
         Assert.NotNull(Find<Transform>("muzzle(Clone)"));
         Do("wait 0.1");
         Fire(ash, 1);
+        Do("wait 1");
+        Assert.DoesNotContain(PhotonServer.instantiated, o => new[] { "bullet(Clone)", "smoke(Clone)", "muzzle(Clone)" }.Contains(o.name));
         Assert.Equal(new[] { "alice   killed   Ash" }, Sent(7));
         Assert.StartsWith("alice   killed   Ash\n", GunScriptMP.killfeedText);
         Assert.Equal(100, PhotonNetwork.player.GetScore());
@@ -208,7 +217,7 @@ public class MultiplayerTests : Play
     public void TheOwnersPoseIsSentAndARemoteRigMovesTowardItsPose()
     {
         StartMatch(4);
-        Do("call GunScriptMP.changeControls", "tilt 0 -90 0", "wait 0.1");
+        Do("call GunScriptMP.changeControls", "tilt 0 -0.5 0", "wait 0.1");
         object[] sent = PhotonServer.views[Mine.photonView.viewID];
         Assert.Equal(new Vector3(0, 1, 0), (Vector3)sent[0]);
         Assert.Equal(1, (((Quaternion)sent[1]) * Vector3.forward).x, 3);
@@ -232,7 +241,7 @@ public class MultiplayerTests : Play
         Assert.Equal("Gyro", Label("controlsText"));
         Do("call GunScriptMP.PauseGame");
         Assert.True(GunScriptMP.showPauseMenu);
-        Do("call GunScriptMP.ResumeGame", "tilt 0 -90 0", "wait 0.02", "call GunScriptMP.changeControls", "call GunScriptMP.CenterCamera");
+        Do("call GunScriptMP.ResumeGame", "tilt 0 -0.5 0", "wait 0.02", "call GunScriptMP.changeControls", "call GunScriptMP.CenterCamera");
         Assert.Equal("Touch", Label("controlsText"));
         Assert.Equal(1, Mine.transform.forward.z, 3);
         Until(() => Characters.Length > 0, 5);

@@ -87,13 +87,13 @@ public abstract class Play
         return new Vector2((float)(-Math.Atan2(d.y, Math.Sqrt(d.x * d.x + d.z * d.z)) * 180 / Math.PI), (float)(Math.Atan2(d.x, d.z) * 180 / Math.PI));
     }
 
-    /// <summary>Aims by tilt, in gyro mode, a little above the centre when `up` is given.</summary>
+    /// <summary>Aims by tilt (one g turns the gun 180 degrees), in gyro mode, a little above the centre when `up` is given.</summary>
     protected static void Aim(Component target, float up = 0)
     {
         if (!GunScript.gyroActive && !GunScriptMP.gyroActive)
             Do(UnityEngine.Object.FindObjectsOfType<GunScript>().Length > 0 ? "call GunScript.changeControls" : "call GunScriptMP.changeControls");
         Vector2 a = Angles(target.transform.position + new Vector3(0, up, 0));
-        Host.Do(FormattableString.Invariant($"tilt {a.x} {-a.y} 0"));
+        Host.Do(FormattableString.Invariant($"tilt {a.x / 180} {-a.y / 180} 0"));
         Do("wait 0.02");
     }
 

@@ -134,7 +134,7 @@ public class SinglePlayerTests : Play
         Do("call GunScript.ResumeGame");
         Assert.Equal(1, Time.timeScale);
         Assert.False(gun.pauseMenu.activeSelf);
-        Do("call GunScript.changeControls", "tilt 0 -45 0", "wait 0.02");
+        Do("call GunScript.changeControls", "tilt 0 -0.25 0", "wait 0.02");
         Assert.Equal(0.71, gun.mainCamera.transform.forward.x, 2);
         Do("call GunScript.changeControls", "call GunScript.CenterCamera");
         Assert.False(GunScript.gyroActive);
@@ -161,6 +161,8 @@ public class SinglePlayerTests : Play
         Assert.Equal("Score: 100", gun.score.text);
         Assert.Equal(0, PlayerPrefs.GetInt("numOfRevives"));
         Assert.False(gun.reviveBtn.enabled);
+        Until(() => !GunScript.isAlive, 60);
+        Assert.Equal(100, PlayerPrefs.GetInt("usersMoney"));
         Do("call GunScript.ShowUserItems");
         Assert.False(gun.ddBtn.activeSelf);
     }

@@ -19,14 +19,17 @@ namespace GoogleMobileAds.Api
         public static int shown;
         public event EventHandler<EventArgs> OnAdLoaded;
         readonly string adUnitId;
-        bool loaded;
+        bool loaded, destroyed;
 
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
         public void LoadAd(AdRequest request)
         {
-            Engine.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
+            Engine.NextFrame(() => { if (destroyed) return; loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
         }
+
+        /// <summary>Releases the ad: it neither loads nor shows after this.</summary>
+        public void Destroy() { destroyed = true; loaded = false; }
 
         public void Show()
         {

@@ -126,7 +126,7 @@ public static class PhotonNetwork
 
     internal static void Reset()
     {
-        OnEventCall = null; PrefabCache.Clear(); PhotonServer.rooms.Clear(); PhotonServer.sent.Clear(); PhotonServer.views.Clear();
+        OnEventCall = null; PrefabCache.Clear(); PhotonServer.rooms.Clear(); PhotonServer.sent.Clear(); PhotonServer.views.Clear(); PhotonServer.instantiated.Clear();
         player = new PhotonPlayer(-1, string.Empty); room = null; connected = false;
     }
 
@@ -212,10 +212,11 @@ public static class PhotonNetwork
         GameObject copy = Object.Instantiate(prefab, position, rotation);
         PhotonView view = copy.GetComponentInChildren<PhotonView>();
         if (view != null) { view.ownerId = owner.ID; view.viewID = owner.ID * 1000 + ++room.lastView; }
+        PhotonServer.instantiated.Add(copy);
         return copy;
     }
 
-    public static void Destroy(GameObject targetGo) { Object.Destroy(targetGo); }
+    public static void Destroy(GameObject targetGo) { PhotonServer.instantiated.Remove(targetGo); Object.Destroy(targetGo); }
 
     /// <summary>Each frame: owned views write their observed component, the others read what their owner sent.</summary>
     internal static void Tick()

@@ -13,6 +13,8 @@ public static class PhotonServer
     public static readonly List<Event> sent = new List<Event>();
     /// <summary>The last values serialized for each view ID.</summary>
     public static readonly Dictionary<int, object[]> views = new Dictionary<int, object[]>();
+    /// <summary>The network-instantiated objects that every client of the room still holds: those not removed by PhotonNetwork.Destroy.</summary>
+    public static readonly HashSet<GameObject> instantiated = new HashSet<GameObject>(ReferenceEqualityComparer.Instance);
 
     /// <summary>
     /// A remote player creates the room (when the server holds none of that name) for four players,

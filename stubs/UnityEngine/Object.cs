@@ -102,6 +102,8 @@ namespace UnityEngine
             var method = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             Engine.StartCoroutine(this, (IEnumerator)method.Invoke(this, null));
         }
+
+        public void StartCoroutine(IEnumerator routine) { Engine.StartCoroutine(this, routine); }
     }
 
     /// <summary>Position and rotation relative to the parent (no scale), read and written in world space.</summary>
