@@ -734,8 +734,8 @@ public class GunScript : MonoBehaviour {
 
     public void ShowUserItems()
     {
-        ddBtn.SetActive(!ddBtn.GetActive());
-        if (ddBtn.GetActive())
+        ddBtn.SetActive(!ddBtn.activeSelf);
+        if (ddBtn.activeSelf)
         {
             ddBtn.GetComponent<Animation>().Play();
         }

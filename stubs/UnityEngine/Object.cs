@@ -74,7 +74,6 @@ namespace UnityEngine
             return own != null ? own : transform.children.Select(c => c.gameObject.GetComponentInChildren<T>()).FirstOrDefault(c => c != null);
         }
         public void SetActive(bool value) { activeSelf = value; }
-        public bool GetActive() { return activeSelf; }
         public bool activeInHierarchy { get { return activeSelf && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
     }
 
