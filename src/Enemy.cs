@@ -155,15 +155,15 @@ public class Enemy : MonoBehaviour {
         Rigidbody rb = transform.gameObject.GetComponent<Rigidbody>();
         // A single force applied in Start. Afterwards the body moves on momentum, at speed plus
         // GunScript.speedBonus.
-        rb.AddForce(transform.forward * (float)(speed + GunScript.speedBonus));
+        rb.AddForce(transform.forward * (speed + GunScript.speedBonus));
 
         // if it is a friendly character, make the health bar green
         if(transform.tag == "Friend")
         {
-            healthBar.color = new Color32((byte)26, (byte)255, (byte)0, (byte)255);
+            healthBar.color = new Color32(26, 255, 0, 255);
         } else if ( transform.tag == "Enemy" || transform.tag == "blitz")
         {
-            healthBar.color = new Color32((byte)255, (byte)0, (byte)0, (byte)255);
+            healthBar.color = new Color32(255, 0, 0, 255);
         }
 
 
@@ -254,7 +254,7 @@ public class Enemy : MonoBehaviour {
 
             // then, move it towards the player
             Rigidbody rb = transform.gameObject.GetComponent<Rigidbody>();
-            rb.AddForce(transform.forward * (float)speed);
+            rb.AddForce(transform.forward * speed);
 
             // get a random position for it to spawn
             Vector3 tempPos = new Vector3(Random.Range(-5f, 5f), 1, Random.Range(-0.5f, 0.5f));

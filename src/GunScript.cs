@@ -270,7 +270,7 @@ public class GunScript : MonoBehaviour {
 
             Quaternion rotation = Quaternion.LookRotation(direction);
 
-            GameObject enemyClone = Instantiate(enemyPrefab, pos, rotation) as GameObject;
+            GameObject enemyClone = Instantiate(enemyPrefab, pos, rotation);
             currentEnemies++;
         }
     }
@@ -481,7 +481,7 @@ public class GunScript : MonoBehaviour {
 
             // The int overload excludes the upper bound, so this gives 0 to 24 and a shield enemy
             // comes in 1 of 25 spawns.
-            int shield = (int)UnityEngine.Random.Range(0, 25);
+            int shield = UnityEngine.Random.Range(0, 25);
 
             if (shield == 3)
             {
@@ -494,7 +494,7 @@ public class GunScript : MonoBehaviour {
             }
             else
             {
-                GameObject enemyClone = Instantiate(enemyPrefab, spawnVector, transform.rotation) as GameObject;
+                GameObject enemyClone = Instantiate(enemyPrefab, spawnVector, transform.rotation);
                 enemyClone.transform.LookAt(transform);
 
                 currentEnemies++;
@@ -1009,7 +1009,7 @@ public class GunScript : MonoBehaviour {
         Rigidbody bulletCloneRB = bulletClone.GetComponent<Rigidbody>();
         bulletClone.transform.Rotate(new Vector3(0.0f, 90.0f, 0.0f));
         bulletCloneRB.AddForce(transform.forward * bulletForce);
-        GameObject smokeClone = Instantiate(smoke, bulletEmitter.transform.position, Quaternion.identity) as GameObject;
+        GameObject smokeClone = Instantiate(smoke, bulletEmitter.transform.position, Quaternion.identity);
 
         GameObject muzzleClone = Instantiate(muzzle, new Vector3(bulletEmitter.transform.position.x, bulletEmitter.transform.position.y - 0.07f, bulletEmitter.transform.position.z), Quaternion.identity);
         // Parenting to the camera keeps the flash in view as the camera turns.
