@@ -271,7 +271,7 @@ public class Enemy : MonoBehaviour {
             targetPosition.y = 0;
             Quaternion tempRotation = Quaternion.LookRotation(targetPosition);
 
-            GameObject instance = Instantiate(character, tempPos, tempRotation);
+            Instantiate(character, tempPos, tempRotation);
 
             currentEnemies++;
         }

@@ -197,7 +197,7 @@ public class GunScript : MonoBehaviour {
     }
 
     void DropNuke(){
-        GameObject nukeBombClone = Instantiate(nukeBomb, nukeBomb.transform.position, nukeBomb.transform.rotation);
+        Instantiate(nukeBomb, nukeBomb.transform.position, nukeBomb.transform.rotation);
         underPressure[0].Play();
         nukeAlarm.PlayDelayed(2.0f);
     }
@@ -270,7 +270,7 @@ public class GunScript : MonoBehaviour {
 
             Quaternion rotation = Quaternion.LookRotation(direction);
 
-            GameObject enemyClone = Instantiate(enemyPrefab, pos, rotation);
+            Instantiate(enemyPrefab, pos, rotation);
             currentEnemies++;
         }
     }
@@ -672,15 +672,13 @@ public class GunScript : MonoBehaviour {
 
     byte[] ToBytes(string saveString)
     {
-        byte[] encoded = System.Text.Encoding.UTF8.GetBytes (saveString);
-        return encoded;
+        return System.Text.Encoding.UTF8.GetBytes (saveString);
     }
 
 
     string FromBytes(byte[] bytes)
     {
-        string decoded = System.Text.Encoding.UTF8.GetString (bytes);
-        return decoded;
+        return System.Text.Encoding.UTF8.GetString (bytes);
     }
 
     void MergeWith (string other) {

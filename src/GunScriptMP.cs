@@ -206,7 +206,7 @@ public class GunScriptMP : Photon.MonoBehaviour {
 			// Zeroing y keeps the spawned enemy upright while it faces the player.
 			lookPos.y = 0;
 			var rotation = Quaternion.LookRotation (lookPos);
-			GameObject currentEnemy = PhotonNetwork.Instantiate (this.enemyPrefabName, enemySpawn, rotation, 0);
+			PhotonNetwork.Instantiate (this.enemyPrefabName, enemySpawn, rotation, 0);
 
 			currentEnemies++;
 		}
@@ -242,7 +242,7 @@ public class GunScriptMP : Photon.MonoBehaviour {
             {
                 // Stops counting once the whole team is down. The pressure-sound check below reads
                 // it.
-                matchTime += 1 * Time.deltaTime;
+                matchTime += Time.deltaTime;
             }
 			
 			if (isAlive)
@@ -273,7 +273,7 @@ public class GunScriptMP : Photon.MonoBehaviour {
                         enableDeathCam = true;
 
 						// Event 4 is sent reliably and carries the dying player's nickname.
-						PhotonNetwork.RaiseEvent(4, string.Empty + "" + PhotonNetwork.player.NickName , true, RaiseEventOptions.Default);
+						PhotonNetwork.RaiseEvent(4, PhotonNetwork.player.NickName, true, RaiseEventOptions.Default);
 						
                         Debug.Log("raise death event");
                         Social.ReportScore(this.teammatesKilled, "LEADERBOARD_ID_TEAM_KILLS", (bool success) => {
@@ -618,16 +618,12 @@ public class GunScriptMP : Photon.MonoBehaviour {
 
 	byte[] ToBytes(string saveString)
 	{
-		byte[] val = System.Text.Encoding.UTF8.GetBytes(saveString);
-
-		return val;
+		return System.Text.Encoding.UTF8.GetBytes(saveString);
 	}
 
 	string FromBytes(byte[] bytes)
 	{
-		string data = System.Text.Encoding.UTF8.GetString(bytes);
-
-		return data;
+		return System.Text.Encoding.UTF8.GetString(bytes);
 	}
 
 	void MergeWith(string other)
@@ -831,7 +827,7 @@ public class GunScriptMP : Photon.MonoBehaviour {
 						killfeedText = ("" + PhotonPlayer.Find(photonView.ownerId).NickName + "   killed   " + name + "\n")+ killfeedText;
 						if (photonView.isMine) {
 							// Event 7 sends the same kill line to the other clients.
-							PhotonNetwork.RaiseEvent (7, string.Empty + "" + PhotonNetwork.player.NickName + "   killed   " + name, true, RaiseEventOptions.Default);
+							PhotonNetwork.RaiseEvent (7, PhotonNetwork.player.NickName + "   killed   " + name, true, RaiseEventOptions.Default);
 						}
 
 						// Only Enemy kills score. A blitz kill changes no points.

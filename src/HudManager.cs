@@ -38,7 +38,7 @@ public class HudManager : MonoBehaviour
         // Every frame this overwrites the texts and toggles from GunScriptMP. Values pushed
         // through setScore, setAddScore, addToKillFeed, showDeathMenu, showHelmetImage or
         // showPauseMenu only last until the next frame.
-        score.text = "Score: " + GunScriptMP.userScore + "";
+        score.text = "Score: " + GunScriptMP.userScore;
         scoreAdd.text = GunScriptMP.scoreDetailed;
         killfeed.text = GunScriptMP.killfeedText;
         deathMenu.SetActive(GunScriptMP.showDeathMenu);
@@ -50,8 +50,7 @@ public class HudManager : MonoBehaviour
         matchTimer.text = ConvertToTimer();
 
         hitmarker.name = GunScriptMP.hitmarkerName;
-        var tempHit = hitmarker.GetComponent<Image>();
-        tempHit.enabled = GunScriptMP.activeHitmarker;
+        hitmarker.GetComponent<Image>().enabled = GunScriptMP.activeHitmarker;
 
     }
 

@@ -17,8 +17,8 @@ public class UserAudioPrefs : MonoBehaviour
         this.musicVolume.value = this.musicVol;
         this.shotsVolume.value = this.shotsVol;
         // Two decimals, e.g. 0.756 shows as 0.76.
-        this.musicVolumeText.text = this.musicVolume.value.ToString("0.00") + string.Empty;
-        this.shotsVolumeText.text = this.shotsVolume.value.ToString("0.00") + string.Empty;
+        this.musicVolumeText.text = this.musicVolume.value.ToString("0.00");
+        this.shotsVolumeText.text = this.shotsVolume.value.ToString("0.00");
     }
 
     // Update is called once per frame
@@ -34,12 +34,12 @@ public class UserAudioPrefs : MonoBehaviour
     {
         if (vol == "music")
         {
-            this.musicVolumeText.text = this.musicVolume.value.ToString("0.00") + string.Empty;
+            this.musicVolumeText.text = this.musicVolume.value.ToString("0.00");
             this.musicVol = this.musicVolume.value;
         }
         if (vol == "shots")
         {
-            this.shotsVolumeText.text = this.shotsVolume.value.ToString("0.00") + string.Empty;
+            this.shotsVolumeText.text = this.shotsVolume.value.ToString("0.00");
             this.shotsVol = this.shotsVolume.value;
         }
     }
