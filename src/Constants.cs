@@ -31,7 +31,7 @@ public class Constants : MonoBehaviour
 
 	public const string USER_MONEY = "usersMoney";
 
-	#region ItemInventoryConstatns
+	#region ItemInventoryConstants
 	/// <summary>
 	/// Stored counts of owned consumables.
 	/// </summary>

@@ -126,7 +126,7 @@ public class GunScript : MonoBehaviour {
         totalPlayTime = PlayerPrefs.GetFloat("totalPlayerPlayTime");
         totalUserKills = PlayerPrefs.GetInt("totalKills");
         longestMatchTime = PlayerPrefs.GetFloat("longestMatchTime");
-        bulletsFiredinLife = PlayerPrefs.GetInt("bulletsFired");
+        bulletsFiredInLife = PlayerPrefs.GetInt("bulletsFired");
         bulletsHitInLife = PlayerPrefs.GetInt("bulletsHit");
 
         string adId = "YOUR_AD_UNIT_ID";
@@ -372,7 +372,7 @@ public class GunScript : MonoBehaviour {
                     PlayerPrefs.SetInt("totalDeaths", totalDeaths);
                     
                     PlayerPrefs.SetInt("bulletsHit", bulletsHitInLife);
-                    PlayerPrefs.SetInt("bulletsFired", bulletsFiredinLife);
+                    PlayerPrefs.SetInt("bulletsFired", bulletsFiredInLife);
                     // Keeps the longest match of this session. The stored record and its
                     // leaderboard are updated only when this match is both the session longest and
                     // longer than the value loaded at Start.
@@ -430,7 +430,7 @@ public class GunScript : MonoBehaviour {
              if (FireButton.isPressed && !fired && isAlive)
             {
                 fired = true;
-                bulletsFiredinLife++;
+                bulletsFiredInLife++;
                 StartCoroutine("FireAuto");
                 shot.Play();
                 // A missing key reads as 0, so vibration is on unless the stored value is exactly
@@ -546,7 +546,7 @@ public class GunScript : MonoBehaviour {
     void OnApplicationQuit(){
 
         PlayerPrefs.SetInt("bulletsHit", bulletsHitInLife);
-        PlayerPrefs.SetInt("bulletsFired", bulletsFiredinLife);
+        PlayerPrefs.SetInt("bulletsFired", bulletsFiredInLife);
         PlayerPrefs.SetInt("tm8skills", teammatesKilled);
         PlayerPrefs.SetFloat("totalPlayerPlayTime", totalPlayTime);
         PlayGamesPlatform.Instance.SignOut();
@@ -720,7 +720,7 @@ public class GunScript : MonoBehaviour {
     private int cloudTeammatesKilled;
     private float longestMatchTime;
     private float longestSessionMatchTime;
-    private int bulletsFiredinLife;
+    private int bulletsFiredInLife;
     private int bulletsHitInLife;
 
     private float timeForRevive;

@@ -246,15 +246,15 @@ public class RoomHandler : MonoBehaviour {
             startButton.interactable = true;
         }
 
-        int temp = 0;
+        int scoreSum = 0;
         // Once the team is dead the score stops updating, so the summary keeps the final total.
         if (!isAllTeamDead)
         {
             for (int i = 0; i < playersInRoom.Length; i++)
             {
-                temp += playersInRoom[i].GetScore();
+                scoreSum += playersInRoom[i].GetScore();
             }
-            teamScore = temp;
+            teamScore = scoreSum;
         }
         teamScoreView.text = "Team Score: " + teamScore;
         // refresh the players every n seconds
@@ -280,17 +280,17 @@ public class RoomHandler : MonoBehaviour {
 
         // Counts slots marked dead. When the count equals the player count the team is dead, and
         // this class only ever sets the flag to true.
-        int alive = 0;
+        int dead = 0;
 
         for(int i = 0; i < teamAlive.Length; i++)
         {
             if (teamAlive[i] == 2)
             {
-                alive++;
+                dead++;
             }
         }
 
-        if (alive == playersInRoom.Length)
+        if (dead == playersInRoom.Length)
         {
             Debug.Log("all team is dead");
             isAllTeamDead = true;

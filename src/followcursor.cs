@@ -19,7 +19,7 @@ public class followcursor : MonoBehaviour {
     private bool isPlayed;
 
     Vector3 firstPoint;
-    Vector3 secoundPoint;
+    Vector3 secondPoint;
 
 
     // Use this for initialization
@@ -64,10 +64,10 @@ public class followcursor : MonoBehaviour {
                         if (Input.GetTouch(0).phase == TouchPhase.Moved)
                         {
                             // again, get the touch position
-                            secoundPoint = Input.GetTouch(0).position;
+                            secondPoint = Input.GetTouch(0).position;
                             // update the angles according to the calculation
-                            xAngle = xAngTemp + (secoundPoint.x - firstPoint.x) * 360.0f / Screen.width;
-                            yAngle = yAngTemp - (secoundPoint.y - firstPoint.y) * 90.0f / Screen.height;
+                            xAngle = xAngTemp + (secondPoint.x - firstPoint.x) * 360.0f / Screen.width;
+                            yAngle = yAngTemp - (secondPoint.y - firstPoint.y) * 90.0f / Screen.height;
                             // set the transform rotation using the angles created
                             transform.rotation = Quaternion.Euler(yAngle, xAngle, 0.0f);
                         }
