@@ -50,7 +50,7 @@ public class HudManager : MonoBehaviour
         matchTimer.text = ConvertToTimer();
 
         hitmarker.name = GunScriptMP.hitmarkerName;
-        hitmarker.GetComponent<Image>().enabled = GunScriptMP.activeHitmarker;
+        hitmarkerImage.enabled = GunScriptMP.activeHitmarker;
 
     }
 
